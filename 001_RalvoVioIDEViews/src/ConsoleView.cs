@@ -134,7 +134,7 @@ namespace RalvoVio.IDE.Views
                         Post(() =>
                         {
                             //delete the written char after the read is intercepted
-                            EditableText.Delete(ReadingStartIndex, ReadingStartIndex);
+                            EditableText.Delete(ReadingStartIndex, ReadingStartIndex + 1);
                         });
 
                         readingMre.Set();
@@ -343,6 +343,7 @@ namespace RalvoVio.IDE.Views
             ReadingStartIndex = CursorPosition;
             IsReading = IsEditable = true;
             readLineMode = false;
+            interceptKey = false;
             FocusAndShowKeyboard();
             //start waiting
             WaitForRead();
@@ -1291,7 +1292,7 @@ namespace RalvoVio.IDE.Views
                 //console is at the end of the text, just append the text
                 EditableText.Insert(pos, text);
             }
-            else if (endPos < totalLen)
+            else if (endPos <= totalLen)
             {
                 //the text is not at the end, replace the text thats already there
                 var lineCountAfterLastWrite = LineCount;
