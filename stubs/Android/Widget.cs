@@ -21,7 +21,6 @@ namespace Android.Widget
     {
         public enum BufferType
         {
-            Normal,
             Spannable,
             Editable
         }
@@ -230,7 +229,6 @@ namespace Android.Views.InputMethods
 
     public enum ShowFlags
     {
-        Implicit = 1,
         Forced = 2
     }
 
