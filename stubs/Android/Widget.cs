@@ -101,7 +101,7 @@ namespace Android.Widget
 
         public void SetHeight(int pixels) => Height = pixels;
 
-        //the cursor is not drawn, there is one line mode and no selection handles here
+        //nothing is drawn here, so the cursor, the line mode and selection handles change nothing
         public void SetCursorVisible(bool visible)
         {
         }
