@@ -55,6 +55,11 @@ namespace RalvoVio.Tests
             phone.Press(Keycode.A, MetaKeyStates.ShiftOn | MetaKeyStates.AltOn);
             Assert.Equal(new ConsoleKeyInfo('A', ConsoleKey.A, true, true, false), Phone.Result(key));
             Assert.Equal(string.Empty, phone.View.Text);
+
+            //a digit, Enter and space give their keys
+            var keys = Task.Run(() => new[] { Console.ReadKey(true).Key, Console.ReadKey(true).Key, Console.ReadKey(true).Key });
+            phone.Type("5\n ");
+            Assert.Equal(new[] { ConsoleKey.D5, ConsoleKey.Enter, ConsoleKey.Spacebar }, Phone.Result(keys));
         }
 
         [Fact]
@@ -91,6 +96,24 @@ namespace RalvoVio.Tests
             phone.Type("\n");
             Assert.Equal("c", Phone.Result(line));
             Assert.Equal("abc\n", phone.View.Text);
+        }
+
+        [Fact]
+        public void Reading_ATapInEarlierOutputGoesBack_OneInTheTypedTextStays()
+        {
+            using var phone = new Phone();
+            Console.Write("ab");
+            var line = Console.ReadLineAsync();
+            phone.Type("cd");
+            phone.OnMain(() => { phone.View.SetSelection(1); return 0; });
+            phone.Type("e");
+            Assert.Equal("abcde", phone.View.Text);
+
+            phone.OnMain(() => { phone.View.SetSelection(3); return 0; });
+            phone.Type("xy");
+            Assert.Equal("abcxyde", phone.View.Text);
+            phone.Type("\n");
+            Phone.Result(line);
         }
 
         [Fact]

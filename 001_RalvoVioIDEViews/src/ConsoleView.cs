@@ -217,7 +217,7 @@ namespace RalvoVio.IDE.Views
             get
             {
                 if (!_isEditable.HasValue)
-                    _isEditable = InputType == InputTypes.Null;
+                    _isEditable = InputType != InputTypes.Null;
                 return _isEditable.Value;
             }
             set
@@ -1110,9 +1110,9 @@ namespace RalvoVio.IDE.Views
         {
             if (IsEditable)
             {
-                // ignoreSelectionChange is set again before each posted correction, so the next
-                // change is checked against the read start.
-                if (ignoreSelectionChange)
+                // ignoreSelectionChange is set before each posted correction and cleared after it,
+                // so the correction's own change is not checked again.
+                if (!ignoreSelectionChange)
                 {
                     ignoreSelectionChange = false;
                     // In single key mode the cursor must stay exactly at ReadingStartIndex.
@@ -1122,6 +1122,7 @@ namespace RalvoVio.IDE.Views
                         Post(() =>
                         {
                             SetSelection(ReadingStartIndex, ReadingStartIndex);
+                            ignoreSelectionChange = false;
                         });
                         return;
                     }
@@ -1131,6 +1132,7 @@ namespace RalvoVio.IDE.Views
                         Post(() =>
                         {
                             SetSelection(lastSelectionStart, lastSelectionEnd);
+                            ignoreSelectionChange = false;
                         });
                         return;
                     }
@@ -1156,7 +1158,7 @@ namespace RalvoVio.IDE.Views
                 {
                     ReadingEndIndex = Length();
                 }
-                else if (ReadingStartIndex < selStart)
+                else if (selStart < ReadingStartIndex)
                 {
                     Post(() =>
                     {

@@ -13,13 +13,13 @@ namespace RalvoVio.IDE.Views
         }
 
         /// <summary>
-        /// Any inserted text becomes empty, and a deletion gets back the chars it would remove, so
-        /// the text never changes.
+        /// Any inserted text becomes empty, and a deletion or replacement gets back the chars it
+        /// would remove, so the text never changes.
         /// </summary>
         public ICharSequence? FilterFormatted(ICharSequence? source, int start, int end, ISpanned? dest, int dstart, int dend)
         {
             //ban any new char
-            if (source.Length() >= 1)
+            if (source.Length() >= 1 && dstart == dend)
                 return new Java.Lang.String();
 
             //keep the text that was already there

@@ -45,6 +45,7 @@ namespace RalvoVio {
                     REF.Assembly.GetExecutingAssembly() 
                 })
                 {
+                    if (asm == null) continue;
                     foreach (var type in asm.GetTypes())
                     {
                         // Any member with [STAThread] counts, not just Main. The first match stops
@@ -72,9 +73,9 @@ namespace RalvoVio {
 
                 try 
                 {
-                    // LoadWithPartialName is tried first. If it throws, the assembly is loaded by
-                    // its short name instead.
-                    _winFormsAssembly = REF.Assembly.LoadWithPartialName("System.Windows.Forms");
+                    // LoadWithPartialName is tried first. If it throws or finds nothing, the
+                    // assembly is loaded by its short name instead.
+                    _winFormsAssembly = REF.Assembly.LoadWithPartialName("System.Windows.Forms") ?? REF.Assembly.Load("System.Windows.Forms");
                 } 
                 catch 
                 {
@@ -408,6 +409,13 @@ namespace RalvoVio {
             {
                 Enum.TryParse<ConsoleKey>(((char)keyChar).ToString().ToUpper(), out key);
             }
+            // Codes 48 to 57 are '0' to '9', the keys D0 to D9; Enter types '\n'.
+            else if (keyChar > 47 && keyChar < 58)
+                Enum.TryParse<ConsoleKey>("D" + (char)keyChar, out key);
+            else if (keyChar == '\n')
+                key = ConsoleKey.Enter;
+            else if (keyChar == ' ')
+                key = ConsoleKey.Spacebar;
             else
                 Enum.TryParse<ConsoleKey>(((char)keyChar).ToString(), out key);
 
