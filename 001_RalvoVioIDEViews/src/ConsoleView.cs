@@ -1114,7 +1114,6 @@ namespace RalvoVio.IDE.Views
                 // so the correction's own change is not checked again.
                 if (!ignoreSelectionChange)
                 {
-                    ignoreSelectionChange = false;
                     // In single key mode the cursor must stay exactly at ReadingStartIndex.
                     if (!readLineMode && selStart != ReadingStartIndex)
                     {
