@@ -42,13 +42,11 @@ namespace RalvoVio.IDE.Views
             {
                 var textBeforeChanging = GetExtractedText(new ExtractedTextRequest(), 0);
 
-                var strt = textBeforeChanging?.SelectionStart;
-
-                int thisDontDeleteBeforeIndex = DontDeleteBeforeIndex;
+                var selectionStart = textBeforeChanging?.SelectionStart;
 
                 // Deletes at or before the read start are swallowed so earlier output stays; a
                 // null selection start compares false and the delete goes through.
-                if (strt <= thisDontDeleteBeforeIndex)
+                if (selectionStart <= DontDeleteBeforeIndex)
                 {
                     return true;
                 }

@@ -1007,7 +1007,7 @@ namespace RalvoVio.IDE.Views
         /// </summary>
         public override IInputConnection? OnCreateInputConnection(EditorInfo? outAttrs)
         {
-            var ic0 = base.OnCreateInputConnection(outAttrs);
+            var baseInputConnection = base.OnCreateInputConnection(outAttrs);
 
             outAttrs.InputType &= (InputTypes)~(int)InputTypes.MaskClass;
             outAttrs.InputType &= (InputTypes)~(int)InputTypes.MaskVariation;
@@ -1021,13 +1021,13 @@ namespace RalvoVio.IDE.Views
             outAttrs.ImeOptions |= ImeFlags.NoEnterAction;
 
             // The wrapper lets deletions be checked against ReadingStartIndex.
-            if (ic0 == null)
+            if (baseInputConnection == null)
                 return null;
-            ic = new ConsoleInputConnectionWrapper(ic0, this, false);
-            return ic;
+            inputConnection = new ConsoleInputConnectionWrapper(baseInputConnection, this, false);
+            return inputConnection;
         }
 
-        ConsoleInputConnectionWrapper ic;
+        ConsoleInputConnectionWrapper inputConnection;
 
 
         /// <summary>
@@ -1298,10 +1298,10 @@ namespace RalvoVio.IDE.Views
                 //the text is not at the end, replace the text thats already there
                 var lineCountAfterLastWrite = LineCount;
                 EditableText.Replace(pos, endPos, text);
-                var lineCountBeforeThisWrite = LineCount;
+                var lineCountAfterThisWrite = LineCount;
 
                 //check if the end was removed, (if there was a newline)
-                if (lineCountAfterLastWrite > lineCountBeforeThisWrite)
+                if (lineCountAfterLastWrite > lineCountAfterThisWrite)
                 {
                     //put back the end as it was
                     EditableText.Insert(endPos++, "\n");
@@ -1318,10 +1318,10 @@ namespace RalvoVio.IDE.Views
                 //the text is not at the end, replace the text thats already there
                 var lineCountAfterLastWrite = LineCount;
                 EditableText.Replace(pos, endPos, text);
-                var lineCountBeforeThisWrite = LineCount;
+                var lineCountAfterThisWrite = LineCount;
 
                 //check if the end was removed, (if there was a newline)
-                if (lineCountAfterLastWrite > lineCountBeforeThisWrite)
+                if (lineCountAfterLastWrite > lineCountAfterThisWrite)
                 {
                     //put back the end as it was
                     EditableText.Insert(endPos++, "\n");
