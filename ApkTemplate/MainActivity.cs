@@ -56,7 +56,7 @@ namespace ApkTemplate
                 samples[i] = (short)(Math.Sin(2 * Math.PI * frequencyHz * i / sampleRate) * short.MaxValue);
 
             StopBeep();
-            audioTrack = new AudioTrack(Stream.Music, sampleRate, ChannelOut.Mono, Encoding.Pcm16bit, samples.Length * 2, AudioTrackMode.Static);
+            audioTrack = new AudioTrack(Stream.Music, sampleRate, ChannelOut.Mono, Encoding.Pcm16bit, samples.Length * sizeof(short), AudioTrackMode.Static);
             audioTrack.Write(samples, 0, samples.Length);
             audioTrack.Play();
         }

@@ -92,7 +92,7 @@ namespace RalvoVio {
             }
         }
 
-        #region Misc platform specific memebers
+        #region Misc platform specific members
 
         public static String Title { 
             get 
@@ -289,7 +289,7 @@ namespace RalvoVio {
                            // example, 1500 ms gives 1.5 s, where integer division would give 1.
                            var durationSec = durationMs / 1000.0;
 
-                           activity.PlayTone((double)frequencyHz, durationSec, sampleRate);
+                           activity.PlayTone(frequencyHz, durationSec, sampleRate);
             });
         }
 

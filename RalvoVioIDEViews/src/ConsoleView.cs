@@ -356,11 +356,10 @@ namespace RalvoVio.IDE.Views
         /// <returns></returns>
         public async Task<int> ReadAsync()
         {
-            var value = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 return Read();
             });
-            return value;
         }
         /// <summary>
         /// Reads a line of text asynchronously.
@@ -368,11 +367,10 @@ namespace RalvoVio.IDE.Views
         /// <returns></returns>
         public async Task<string> ReadLineAsync()
         {
-            var value = await Task.Run(() =>
+            return await Task.Run(() =>
             {
                 return ReadLine();
             });
-            return value;
         }
         /// <summary>
         /// Reads a line of text.
@@ -676,9 +674,7 @@ namespace RalvoVio.IDE.Views
                 int position = CursorPosition;
                 try
                 {
-                    var t = GetFromPosUnsafe(text, position);
-
-                    return t.Column;
+                    return GetFromPosUnsafe(text, position).Column;
                 }
                 catch (Exception)
                 {
@@ -724,8 +720,7 @@ namespace RalvoVio.IDE.Views
                 int position = CursorPosition;
                 try
                 {
-                    var t = GetFromPosUnsafe(text, position);
-                    return t.Line;
+                    return GetFromPosUnsafe(text, position).Line;
                 }
                 catch (Exception)
                 {
@@ -1009,9 +1004,9 @@ namespace RalvoVio.IDE.Views
         {
             var baseInputConnection = base.OnCreateInputConnection(outAttrs);
 
-            outAttrs.InputType &= (InputTypes)~(int)InputTypes.MaskClass;
-            outAttrs.InputType &= (InputTypes)~(int)InputTypes.MaskVariation;
-            outAttrs.InputType &= (InputTypes)~(int)InputTypes.MaskFlags;
+            outAttrs.InputType &= ~InputTypes.MaskClass;
+            outAttrs.InputType &= ~InputTypes.MaskVariation;
+            outAttrs.InputType &= ~InputTypes.MaskFlags;
             outAttrs.InputType |= InputTypes.ClassText;
             outAttrs.InputType |= InputTypes.TextVariationVisiblePassword;
             outAttrs.InputType |= InputTypes.TextFlagNoSuggestions;
